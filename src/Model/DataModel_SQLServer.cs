@@ -11,7 +11,7 @@ namespace Trakker.Model
     /// <summary>
     /// Provides the ability to read and write Trakker data from SQL Server.
     /// </summary>
-    public class DataModel_SQLServer : TrakkerDatabase
+    public abstract class DataModel_SQLServer : TrakkerDatabase
     {
         #region Medication Searches
         

@@ -1,6 +1,6 @@
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
-using PdfSharp.Fonts;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
+using PdfSharpCore.Fonts;
 using System;
 using System.Collections.ObjectModel;
 
@@ -61,7 +61,7 @@ namespace Trakker.Model
             WriteFooter(section);
 
             // The false argument selects non-Unicode text encoding for the rendered PDF.
-            MigraDoc.Rendering.PdfDocumentRenderer pdfRenderer = new MigraDoc.Rendering.PdfDocumentRenderer(false);
+            MigraDocCore.Rendering.PdfDocumentRenderer pdfRenderer = new MigraDocCore.Rendering.PdfDocumentRenderer(false);
             pdfRenderer.Document = document;
             pdfRenderer.RenderDocument();
             pdfRenderer.PdfDocument.Save(outputFile);

@@ -11,7 +11,7 @@ namespace Trakker.ViewModels
     using Trakker.BaseClasses;
     using Trakker.Model;
 
-    using static Trakker.Globals;
+    using Trakker.Globals;
 
     /// <summary>
     /// VM for the new medication export user control.
@@ -146,7 +146,7 @@ namespace Trakker.ViewModels
                 UserInvalidities valid = us.IsValid();
                 // Only an invalid date of birth stops the export. Other invalid fields still reach
                 // the report as entered.
-                if (valid != UserInvalidities.NoInvalids && (valid & UserInvalidities.InvalidDob) > 0)
+                if (valid != UserInvalidities.Valid && (valid & UserInvalidities.InvalidDob) > 0)
                 {
                     VMNotification(MessageAction.Global_FutureDoB);
                     return;

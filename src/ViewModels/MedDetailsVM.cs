@@ -7,7 +7,7 @@ namespace Trakker.ViewModels
     using Trakker.BaseClasses;
     using Trakker.Model;
 
-    using static Trakker.Globals;
+    using Trakker.Globals;
 
     /// <summary>
     /// VM for the medication details user control
@@ -257,17 +257,17 @@ namespace Trakker.ViewModels
             UserMedInvalidities valid = um.IsValid();
             // Checks run in order and only the first failure found is reported. Any failure keeps
             // the control open.
-            if ((valid & UserMedInvalidities.NoName) > 0)
+            if ((valid & UserMedInvalidities.AbsentName) > 0)
             {
                 VMNotification(MessageAction.MedDetails_ShortName);
                 return;
             }
-            else if ((valid & UserMedInvalidities.BadName) > 0)
+            else if ((valid & UserMedInvalidities.ShortName) > 0)
             {
                 VMNotification(MessageAction.MedDetails_ShortName);
                 return;
             }
-            else if ((valid & UserMedInvalidities.InvalidDates) > 0)
+            else if ((valid & UserMedInvalidities.DatesInReverse) > 0)
             {
                 VMNotification(MessageAction.MedDetails_Dates);
                 return;

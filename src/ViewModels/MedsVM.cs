@@ -8,7 +8,7 @@ namespace Trakker.ViewModels
     using Trakker.BaseClasses;
     using Trakker.Model;
 
-    using static Trakker.Globals;
+    using Trakker.Globals;
 
     /// <summary>
     /// VM for the medications page.

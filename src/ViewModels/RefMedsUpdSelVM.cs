@@ -7,7 +7,7 @@ namespace Trakker.ViewModels
 
     using Trakker.BaseClasses;
 
-    using static Trakker.Globals;
+    using Trakker.Globals;
 
     /// <summary>
     /// VM for the new reference medications file selection control.

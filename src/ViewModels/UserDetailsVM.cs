@@ -6,7 +6,7 @@ namespace Trakker.ViewModels
     using Trakker.BaseClasses;
     using Trakker.Model;
 
-    using static Trakker.Globals;
+    using Trakker.Globals;
 
     /// <summary>
     /// VM for the user settings.
@@ -140,7 +140,7 @@ namespace Trakker.ViewModels
             // Any invalid field blocks the save. A message is shown only when the date of birth is
             // the sole problem; combined problems return without one.
             UserInvalidities valid = us.IsValid();
-            if (valid != UserInvalidities.NoInvalids)
+            if (valid != UserInvalidities.Valid)
             {
                 if (valid == UserInvalidities.InvalidDob)
                 {

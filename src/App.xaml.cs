@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace Trakker
+{
+    public partial class App : Application
+    {
+    }
+}

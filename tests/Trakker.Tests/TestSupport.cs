@@ -1,0 +1,85 @@
+using System;
+using System.ComponentModel;
+using System.IO;
+using System.Threading.Tasks;
+using Trakker.BaseClasses;
+using Trakker.Globals;
+using Xunit;
+
+namespace Trakker.Tests
+{
+    /// <summary>
+    /// Points the per-user data folder at a fresh temporary folder before DatabaseManager's first
+    /// use. Every test class calls Start in its constructor.
+    /// </summary>
+    internal static class TestSupport
+    {
+        public static readonly string ConfigHome = Path.Combine(Path.GetTempPath(), "trakker-tests-" + Guid.NewGuid().ToString("N"));
+
+        static TestSupport()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", ConfigHome);
+        }
+
+        public static void Start()
+        {
+            // Touching DatabaseManager runs its static constructor, which opens the live file.
+            Assert.NotNull(DatabaseManager.DataModel);
+        }
+
+        public static string UniqueName(string stem)
+        {
+            return stem + " " + Guid.NewGuid().ToString("N").Substring(0, 8);
+        }
+
+        /// <summary>
+        /// Completes with the next message of the given action that the view model sends.
+        /// </summary>
+        public static Task<MessageEventArgs> Next(this ViewModelBase vm, MessageAction action)
+        {
+            var done = new TaskCompletionSource<MessageEventArgs>();
+            EventHandler<MessageEventArgs> handler = null;
+            handler = (s, e) =>
+            {
+                if (e.Action == action)
+                {
+                    vm.VMMessage -= handler;
+                    done.TrySetResult(e);
+                }
+            };
+            vm.VMMessage += handler;
+            return done.Task;
+        }
+
+        /// <summary>
+        /// Completes when the view model refreshes all its bindings.
+        /// </summary>
+        public static Task Refreshed(this INotifyPropertyChanged vm)
+        {
+            var done = new TaskCompletionSource<bool>();
+            PropertyChangedEventHandler handler = null;
+            handler = (s, e) =>
+            {
+                if (string.IsNullOrEmpty(e.PropertyName))
+                {
+                    vm.PropertyChanged -= handler;
+                    done.TrySetResult(true);
+                }
+            };
+            vm.PropertyChanged += handler;
+            return done.Task;
+        }
+
+        public static async Task<T> Within<T>(this Task<T> task)
+        {
+            Assert.True(await Task.WhenAny(task, Task.Delay(20000)) == task, "timed out");
+            return await task;
+        }
+
+        public static async Task Within(this Task task)
+        {
+            Assert.True(await Task.WhenAny(task, Task.Delay(20000)) == task, "timed out");
+            await task;
+        }
+    }
+}
