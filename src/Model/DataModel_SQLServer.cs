@@ -47,10 +47,8 @@ namespace Trakker.Model
         /// Create a new store medication
         /// </summary>
         /// <param name="med"></param>
-        public override async void CreateMed(UserMed med)
+        public override async Task CreateMed(UserMed med)
         {
-            // The method returns void, so a caller cannot wait for the insert to finish before
-            // reading the lists back, and cannot catch a failure from the stored procedure here.
             await Task.Run(() =>
             {
                 using (var entities = new MeditrakEntities())

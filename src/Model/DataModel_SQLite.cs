@@ -219,10 +219,9 @@ namespace Trakker.Model
         }
 
         /// <summary>
-        /// As an async void method, it gives the caller no task to await, and the insert may still
-        /// be running when it returns.
+        /// The returned task completes once the insert is written.
         /// </summary>
-        public override async void CreateMed(UserMed med)
+        public override async Task CreateMed(UserMed med)
         {
             await CreateMedForConnection(connection, med);
         }
@@ -344,16 +343,16 @@ namespace Trakker.Model
             }
 
             // For example, presentDay 2020-09-09 15:30 gives startOfTomorrow 2020-09-10 00:00
-            // local. A med counts as current when it has no start or starts by that instant, and
-            // has no end or ends after it.
+            // local. A med counts as current when it is neither future nor past: it has no start
+            // or starts before that instant, and has no end or ends at or after startOfDay.
             DateTime startOfDay = presentDay.Value.Date;
             DateTime startOfTomorrow = startOfDay.AddDays(1);
 
             string queryText = "SELECT Id, StartDate, EndDate, Name, Notes ";
             // Only integer text from long.ToString is concatenated into this statement.
             queryText = queryText + "FROM UserMeds WHERE UserId = " + 1.ToString() + " ";
-            queryText = queryText + "AND ((StartDate IS NULL) OR (StartDate <= " + GetUnixTime(startOfTomorrow).ToString() + ")) ";
-            queryText = queryText + "AND ((EndDate IS NULL) OR (EndDate > " + GetUnixTime(startOfTomorrow).ToString() + ")) ";
+            queryText = queryText + "AND ((StartDate IS NULL) OR (StartDate < " + GetUnixTime(startOfTomorrow).ToString() + ")) ";
+            queryText = queryText + "AND ((EndDate IS NULL) OR (EndDate >= " + GetUnixTime(startOfDay).ToString() + ")) ";
             queryText = queryText + "ORDER BY StartDate, EndDate;";
 
             return ReadMeds(queryText);
@@ -428,7 +427,7 @@ namespace Trakker.Model
                 cmd.CommandText = "SELECT Id, StartDate, EndDate, Name, Notes FROM UserMeds WHERE UserId = @userId AND Id = @MedId";
                 cmd.Parameters.Clear();
                 cmd.Parameters.AddWithValue("@userId", 1);
-                cmd.Parameters.AddWithValue("@medId", id);
+                cmd.Parameters.AddWithValue("@MedId", id);
                 cmd.Prepare();
 
                 using (SQLiteDataReader reader = cmd.ExecuteReader())

@@ -15,7 +15,7 @@ namespace Trakker.Model
 
         public abstract Task<IEnumerable<string>> MedSearch(ApprovalAuthority authority, string searchTerm);
         public abstract UserMed ReadUserMed(string id);
-        public abstract void CreateMed(UserMed med);
+        public abstract Task CreateMed(UserMed med);
         public abstract Task UpdateMed(string token, UserMed med);
         public abstract Task UpdateMed(string token, DateTime? endDate);
         public abstract Task DeleteMed(string token);

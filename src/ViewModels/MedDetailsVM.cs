@@ -277,7 +277,7 @@ namespace Trakker.ViewModels
             // by Id.
             if (string.IsNullOrEmpty(um.Id))
             {
-                DatabaseManager.DataModel.CreateMed(um);
+                await DatabaseManager.DataModel.CreateMed(um);
             }
             else
             {

@@ -30,10 +30,7 @@ namespace Trakker.Tests
             details.SaveCommand.Execute(null);
             await closed.Within();
 
-            var meds = new MedsVM();
-            var refreshed = meds.Refreshed();
-            meds.RefreshMeds();
-            await refreshed.Within();
+            var meds = await TestSupport.Lists();
             Assert.Contains(meds.UserMedsCurrent, m => m.Name == name);
         }
     }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Threading.Tasks;
 using Trakker.BaseClasses;
 using Trakker.Globals;
+using Trakker.ViewModels;
 using Xunit;
 
 namespace Trakker.Tests
@@ -25,6 +26,21 @@ namespace Trakker.Tests
         {
             // Touching DatabaseManager runs its static constructor, which opens the live file.
             Assert.NotNull(DatabaseManager.DataModel);
+        }
+
+        /// <summary>
+        /// A MedsVM made as Meds.xaml makes it, once its lists are read.
+        /// </summary>
+        public static async Task<MedsVM> Lists()
+        {
+            var meds = new MedsVM();
+            var refreshed = meds.Refreshed();
+            // UserMedsFuture is the last list that RefreshMeds sets.
+            if (meds.UserMedsFuture == null)
+            {
+                await refreshed.Within();
+            }
+            return meds;
         }
 
         public static string UniqueName(string stem)
