@@ -18,27 +18,6 @@ namespace Trakker.Tests
         }
 
         /// <summary>
-        /// Saves a new medication through the details dialog, as New in the main window does.
-        /// </summary>
-        private static async Task SaveNew(string name, DateTime? start = null, DateTime? end = null)
-        {
-            var details = new MedDetailsVM { SearchTerm = name };
-            if (start.HasValue)
-            {
-                details.CustomStartDate = true;
-                details.StartDate = start.Value;
-            }
-            if (end.HasValue)
-            {
-                details.CustomEndDate = true;
-                details.EndDate = end.Value;
-            }
-            var closed = details.Next(MessageAction.Global_Close);
-            details.SaveCommand.Execute(null);
-            await closed.Within();
-        }
-
-        /// <summary>
         /// Selects the medication in the main window and opens its details, as Meds.xaml.cs does.
         /// </summary>
         private static async Task<MedDetailsVM> Open(string name)
@@ -115,7 +94,7 @@ namespace Trakker.Tests
         public async Task EditLoadsTheMedicationAndSavesTheChange()
         {
             string name = TestSupport.UniqueName("Ibuprofen");
-            await SaveNew(name, DateTime.Today.AddDays(-5));
+            await TestSupport.SaveNew(name, DateTime.Today.AddDays(-5));
 
             var details = await Open(name);
             Assert.Equal(name, details.SearchTerm);
@@ -144,7 +123,7 @@ namespace Trakker.Tests
         public async Task SettingAnEndDateMovesTheMedicationToThePast()
         {
             string name = TestSupport.UniqueName("Omeprazole");
-            await SaveNew(name, DateTime.Today.AddDays(-20));
+            await TestSupport.SaveNew(name, DateTime.Today.AddDays(-20));
 
             var details = await Open(name);
             Assert.Equal(DateTime.Today.AddDays(-20), details.MinimumAllowedEndDate);
@@ -158,7 +137,7 @@ namespace Trakker.Tests
         public async Task DeleteRemovesTheMedication()
         {
             string name = TestSupport.UniqueName("Atorvastatin");
-            await SaveNew(name);
+            await TestSupport.SaveNew(name);
 
             var details = await Open(name);
             await End(details, end => end.DeleteMedCommand, DateTime.Today);
@@ -210,7 +189,7 @@ namespace Trakker.Tests
         public async Task EachMedicationFallsInOneList(int? startInDays, int? endInDays, string expected)
         {
             string name = TestSupport.UniqueName("Ramipril");
-            await SaveNew(name, startInDays.HasValue ? DateTime.Today.AddDays(startInDays.Value) : (DateTime?)null,
+            await TestSupport.SaveNew(name, startInDays.HasValue ? DateTime.Today.AddDays(startInDays.Value) : (DateTime?)null,
                 endInDays.HasValue ? DateTime.Today.AddDays(endInDays.Value) : (DateTime?)null);
 
             Assert.Equal(expected, await ListsHolding(name));

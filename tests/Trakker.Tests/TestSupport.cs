@@ -43,6 +43,27 @@ namespace Trakker.Tests
             return meds;
         }
 
+        /// <summary>
+        /// Saves a new medication through the details dialog, as New in the main window does.
+        /// </summary>
+        public static async Task SaveNew(string name, DateTime? start = null, DateTime? end = null)
+        {
+            var details = new MedDetailsVM { SearchTerm = name };
+            if (start.HasValue)
+            {
+                details.CustomStartDate = true;
+                details.StartDate = start.Value;
+            }
+            if (end.HasValue)
+            {
+                details.CustomEndDate = true;
+                details.EndDate = end.Value;
+            }
+            var closed = details.Next(MessageAction.Global_Close);
+            details.SaveCommand.Execute(null);
+            await closed.Within();
+        }
+
         public static string UniqueName(string stem)
         {
             return stem + " " + Guid.NewGuid().ToString("N").Substring(0, 8);

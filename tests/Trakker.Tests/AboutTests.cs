@@ -1,0 +1,36 @@
+using System.Data.SQLite;
+using System.IO;
+using System.Linq;
+using Trakker.Globals;
+using Trakker.ViewModels;
+using Xunit;
+
+namespace Trakker.Tests
+{
+    public class AboutTests
+    {
+        public AboutTests()
+        {
+            TestSupport.Start();
+        }
+
+        [Fact]
+        public void AboutShowsTheVersionAndTheHistoryNewestFirst()
+        {
+            string label = TestSupport.UniqueName("Later list");
+            string live = Path.Combine(DatabaseManager.DatabasePath, DatabaseManager.DatabaseStem + DatabaseManager.DatabaseSuffix);
+            using (var connection = new SQLiteConnection("URI=file:" + live))
+            using (var command = new SQLiteCommand("INSERT INTO RefMedUpdates(Label, FileTime) VALUES (@label, (SELECT MAX(FileTime) FROM RefMedUpdates) + 86400)", connection))
+            {
+                connection.Open();
+                command.Parameters.AddWithValue("@label", label);
+                command.ExecuteNonQuery();
+            }
+
+            var about = new AboutVM();
+            Assert.Equal(typeof(AboutVM).Assembly.GetName().Version.ToString(), about.Version);
+            Assert.Equal(label, about.Events.First().Name);
+            Assert.Contains(about.Events, e => e.Name == "Initial reference list");
+        }
+    }
+}
