@@ -103,17 +103,16 @@ namespace Trakker.ViewModels
         /// <summary>
         /// Called when [begin processing command] is invoked.
         /// </summary>
-        private void OnBeginProcessing()
+        private async void OnBeginProcessing()
         {
             // ParsingStarted stays true after the run, while ParsingInProgress returns to false
-            // once the copy call returns.
+            // once the copy has finished.
             this.ParsingStarted = true;
             this.ParsingInProgress = true;
             OnPropertyChanged(null);
             VMNotification(MessageAction.Global_Busy);
-            // CopyNewDB is called without await, so the flags below change as soon as the call
-            // returns.
-            DatabaseManager.DataModel.CopyNewDB(DatabaseManager.DatabasePath, DatabaseManager.DatabaseStem, DatabaseManager.DatabaseSuffix, DatabaseManager.TemplateDataBase, this.SelectedFile);
+            // The flags below change only after CopyNewDB has finished.
+            await DatabaseManager.DataModel.CopyNewDB(DatabaseManager.DatabasePath, DatabaseManager.DatabaseStem, DatabaseManager.DatabaseSuffix, DatabaseManager.TemplateDataBase, this.SelectedFile);
             this.ParsingInProgress = false;
             this.ParsingComplete = true;
             OnPropertyChanged(null);
