@@ -70,6 +70,18 @@ namespace Trakker.Model
             {
                 throw new ArgumentNullException("The XML file is either malformed or is not initialised. Have you called Load?");
             }
+
+            // Each name goes to the handlers in document order, counting from 1. A handler that
+            // sets Stop ends the reading.
+            for (int i = 0; i < medNodes.Count; i++)
+            {
+                var eventArgs = new ReferenceFileEventArgs() { CurrentRecord = i + 1, Message = medNodes[i].InnerText.Trim() };
+                ReportProgress(eventArgs);
+                if (eventArgs.Stop)
+                {
+                    break;
+                }
+            }
         }
     }
 }
