@@ -130,8 +130,7 @@ namespace Trakker.Tests
         {
             string file = Path.Combine(TestSupport.ConfigHome, Guid.NewGuid().ToString("N") + ".pdf");
             var export = new ExportVM { DateOfBirth = DateTime.Today.AddDays(1), SelectedFileName = file };
-            var sent = new List<MessageAction>();
-            export.VMMessage += (s, e) => sent.Add(e.Action);
+            var sent = export.Sent();
             export.ProceedCommand.Execute(null);
 
             Assert.Equal(MessageAction.Global_FutureDoB, Assert.Single(sent));
@@ -146,8 +145,7 @@ namespace Trakker.Tests
                 await DatabaseManager.DataModel.DeleteMed(med.Id);
             }
             var meds = await TestSupport.Lists();
-            var sent = new List<MessageAction>();
-            meds.VMMessage += (s, e) => sent.Add(e.Action);
+            var sent = meds.Sent();
             meds.ExportCommand.Execute(null);
 
             Assert.Equal(MessageAction.Medlist_NoExportData, Assert.Single(sent));

@@ -160,8 +160,7 @@ namespace Trakker.Tests
                 details.CustomEndDate = true;
                 details.EndDate = DateTime.Today.AddDays(-1);
             }
-            var sent = new List<MessageAction>();
-            details.VMMessage += (s, e) => sent.Add(e.Action);
+            var sent = details.Sent();
             details.SaveCommand.Execute(null);
 
             Assert.Equal(expected, Assert.Single(sent));

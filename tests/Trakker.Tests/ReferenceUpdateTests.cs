@@ -103,8 +103,7 @@ namespace Trakker.Tests
         {
             string before = DatabaseManager.DataModel.ReadDefaultDownloadFolder();
             var select = new RefMedsUpdSelVM { SelectedFileName = Path.Combine(TestSupport.ConfigHome, "missing", "none.db") };
-            var sent = new List<MessageAction>();
-            select.VMMessage += (s, e) => sent.Add(e.Action);
+            var sent = select.Sent();
             select.ProceedCommand.Execute(null);
 
             Assert.Equal(MessageAction.RefMedUpdate_FileNotExist, Assert.Single(sent));

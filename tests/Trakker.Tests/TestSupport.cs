@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Threading.Tasks;
@@ -67,6 +68,16 @@ namespace Trakker.Tests
         public static string UniqueName(string stem)
         {
             return stem + " " + Guid.NewGuid().ToString("N").Substring(0, 8);
+        }
+
+        /// <summary>
+        /// Collects every message that the view model sends from now on.
+        /// </summary>
+        public static List<MessageAction> Sent(this ViewModelBase vm)
+        {
+            var sent = new List<MessageAction>();
+            vm.VMMessage += (s, e) => sent.Add(e.Action);
+            return sent;
         }
 
         /// <summary>

@@ -25,13 +25,6 @@ namespace Trakker.Tests
             DatabaseManager.DataModel.UpdateUserSettings(original);
         }
 
-        private static List<MessageAction> Sent(ViewModelBase vm)
-        {
-            var sent = new List<MessageAction>();
-            vm.VMMessage += (s, e) => sent.Add(e.Action);
-            return sent;
-        }
-
         [Fact]
         public void SaveStoresTheSettingsThatTheDialogShows()
         {
@@ -41,7 +34,7 @@ namespace Trakker.Tests
             details.NINumber = "QQ123456C";
             details.NHSNumber = "943 476 5919";
             details.Approver = details.Approvers.Find("2");
-            var sent = Sent(details);
+            var sent = details.Sent();
             details.SaveCommand.Execute(null);
             Assert.Equal(MessageAction.UserDetails_Updated, Assert.Single(sent));
 
@@ -59,7 +52,7 @@ namespace Trakker.Tests
             var details = new UserDetailsVM();
             details.Name = TestSupport.UniqueName("Future");
             details.DateOfBirth = DateTime.Today.AddDays(1);
-            var sent = Sent(details);
+            var sent = details.Sent();
             details.SaveCommand.Execute(null);
 
             Assert.Equal(MessageAction.Global_FutureDoB, Assert.Single(sent));
@@ -72,7 +65,7 @@ namespace Trakker.Tests
             var details = new UserDetailsVM { Name = "Alan Turing", DateOfBirth = new DateTime(1972, 6, 23) };
             details.SaveCommand.Execute(null);
 
-            var sent = Sent(details);
+            var sent = details.Sent();
             details.ClearCommand.Execute(null);
             Assert.Equal(MessageAction.UserDetails_ConfirmClear, Assert.Single(sent));
             Assert.Equal("Alan Turing", DatabaseManager.DataModel.ReadUserPreferences().Name);
