@@ -14,7 +14,7 @@ namespace Trakker.Tests
 {
     public class ReferenceUpdateTests
     {
-        private static readonly string LiveFile = Path.Combine(DatabaseManager.DatabasePath, DatabaseManager.DatabaseStem + DatabaseManager.DatabaseSuffix);
+        private static string LiveFile => Path.Combine(DatabaseManager.DatabasePath, DatabaseManager.DatabaseStem + DatabaseManager.DatabaseSuffix);
 
         public ReferenceUpdateTests()
         {
