@@ -1,7 +1,5 @@
 using System.Data.SQLite;
-using System.IO;
 using System.Linq;
-using Trakker.Globals;
 using Trakker.ViewModels;
 using Xunit;
 
@@ -18,8 +16,7 @@ namespace Trakker.Tests
         public void AboutShowsTheVersionAndTheHistoryNewestFirst()
         {
             string label = TestSupport.UniqueName("Later list");
-            string live = Path.Combine(DatabaseManager.DatabasePath, DatabaseManager.DatabaseStem + DatabaseManager.DatabaseSuffix);
-            using (var connection = new SQLiteConnection("URI=file:" + live))
+            using (var connection = new SQLiteConnection("URI=file:" + TestSupport.LiveFile))
             using (var command = new SQLiteCommand("INSERT INTO RefMedUpdates(Label, FileTime) VALUES (@label, (SELECT MAX(FileTime) FROM RefMedUpdates) + 86400)", connection))
             {
                 connection.Open();

@@ -14,8 +14,6 @@ namespace Trakker.Tests
 {
     public class ReferenceUpdateTests
     {
-        private static string LiveFile => Path.Combine(DatabaseManager.DatabasePath, DatabaseManager.DatabaseStem + DatabaseManager.DatabaseSuffix);
-
         public ReferenceUpdateTests()
         {
             TestSupport.Start();
@@ -66,7 +64,7 @@ namespace Trakker.Tests
             }
             finally
             {
-                DatabaseManager.DataModel.Load(LiveFile);
+                DatabaseManager.DataModel.Load(TestSupport.LiveFile);
                 File.WriteAllBytes(DatabaseManager.TemplateDataBase, template);
             }
             return control;

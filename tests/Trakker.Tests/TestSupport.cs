@@ -23,6 +23,11 @@ namespace Trakker.Tests
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", ConfigHome);
         }
 
+        /// <summary>
+        /// The live database file that DatabaseManager opened.
+        /// </summary>
+        public static string LiveFile => Path.Combine(DatabaseManager.DatabasePath, DatabaseManager.DatabaseStem + DatabaseManager.DatabaseSuffix);
+
         public static void Start()
         {
             // Touching DatabaseManager runs its static constructor, which opens the live file.
