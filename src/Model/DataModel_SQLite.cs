@@ -709,12 +709,18 @@ namespace Trakker.Model
 
             EventLogCode = 105;
             EventLogMessage = "Copying from database to backup";
-            AuditedFileCopy(DatabasePath, BackupFilePath, EventLogMessage, EventLogCode);
+            if (!AuditedFileCopy(DatabasePath, BackupFilePath, EventLogMessage, EventLogCode))
+            {
+                throw new System.Data.DataException("Backup copy failed");
+            }
 
 
             EventLogCode = 106;
             EventLogMessage = "Copying from Selected File to Staging";
-            AuditedFileCopy(selectedFilePath, StagingFilePath, EventLogMessage, EventLogCode);
+            if (!AuditedFileCopy(selectedFilePath, StagingFilePath, EventLogMessage, EventLogCode))
+            {
+                throw new System.Data.DataException("Selected file copy failed");
+            }
 
             EventLogCode = 107;
             EventLogMessage = "Copying from Staging to Template";
@@ -753,9 +759,10 @@ namespace Trakker.Model
             }
             catch (Exception)
             {
-                // A failure while carrying data over is logged and not rethrown, and the staging
-                // file still replaces the live database below.
+                // A failure while carrying data over is logged and rethrown, so the staging file
+                // does not replace the live database below.
                 EventLogWriter.LogError(EventLogMessage, EventLogCode);
+                throw;
             }
 
 

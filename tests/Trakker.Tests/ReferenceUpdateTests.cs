@@ -96,6 +96,44 @@ namespace Trakker.Tests
             Assert.True(File.Exists(Backup(backup)));
         }
 
+        /// <summary>
+        /// An update that fails part way throws and leaves the live file, and the user's record in
+        /// it, as it was: the chosen file is gone by the time the update begins, or it holds the
+        /// reference tables but no UserMeds table to carry the user's medications into.
+        /// </summary>
+        [Fact]
+        public async Task AFailedUpdateKeepsTheLiveFile()
+        {
+            string med = TestSupport.UniqueName("Kept");
+            await TestSupport.SaveNew(med);
+            string gone = NewerDatabase(TestSupport.UniqueName("Gone"));
+            File.Delete(gone);
+            string noUserMeds = NewerDatabase(TestSupport.UniqueName("Alone"));
+            using (var connection = new SQLiteConnection("URI=file:" + noUserMeds))
+            using (var command = new SQLiteCommand("DROP TABLE UserMeds;", connection))
+            {
+                connection.Open();
+                command.ExecuteNonQuery();
+            }
+
+            foreach (string file in new[] { gone, noUserMeds })
+            {
+                byte[] live = File.ReadAllBytes(TestSupport.LiveFile);
+                byte[] template = File.ReadAllBytes(DatabaseManager.TemplateDataBase);
+                try
+                {
+                    await Assert.ThrowsAnyAsync<Exception>(() => DatabaseManager.DataModel.CopyNewDB(DatabaseManager.DatabasePath, DatabaseManager.DatabaseStem, DatabaseManager.DatabaseSuffix, DatabaseManager.TemplateDataBase, file));
+                }
+                finally
+                {
+                    DatabaseManager.DataModel.Load(TestSupport.LiveFile);
+                    File.WriteAllBytes(DatabaseManager.TemplateDataBase, template);
+                }
+                Assert.Equal(live, File.ReadAllBytes(TestSupport.LiveFile));
+            }
+            Assert.Contains(await DatabaseManager.DataModel.ReadAllMeds(), m => m.Name == med);
+        }
+
         [Fact]
         public void AMissingFileIsRefused()
         {
