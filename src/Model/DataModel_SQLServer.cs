@@ -55,7 +55,7 @@ namespace Trakker.Model
                 {
                     // Every call in this class passes user id 1. Rows created here are visible to
                     // the read methods only while they pass the same id.
-                    entities.CreateUserMed(1, med.Name, med.Notes, med.StartDate, med.EndDate);
+                    entities.CreateUserMed(DefaultUser, med.Name, med.Notes, med.StartDate, med.EndDate);
                 }
             });
             return;
@@ -74,7 +74,7 @@ namespace Trakker.Model
                     // The token is the string Id that the read methods set from
                     // item.Id.ToString(). All stored fields are replaced, including nulls for
                     // missing dates or notes.
-                    entities.UpdateUserMed(1, ParseId(token), med.Name, med.Notes, med.StartDate, med.EndDate);
+                    entities.UpdateUserMed(DefaultUser, ParseId(token), med.Name, med.Notes, med.StartDate, med.EndDate);
                 }
             });
         }
@@ -91,7 +91,7 @@ namespace Trakker.Model
                 {
                     // Only the end date changes. A null endDate is sent as a typed database null,
                     // which lets the caller clear the date.
-                    entities.UpdateUserMedEndDate(1, ParseId(token), endDate);
+                    entities.UpdateUserMedEndDate(DefaultUser, ParseId(token), endDate);
                 }
             });
             return;
@@ -106,7 +106,7 @@ namespace Trakker.Model
             {
                 using (var entities = new MeditrakEntities())
                 {
-                    entities.DeleteUserMed(1, ParseId(token));
+                    entities.DeleteUserMed(DefaultUser, ParseId(token));
                 }
             });
             return;
@@ -130,7 +130,7 @@ namespace Trakker.Model
                 {
                     // A null presentDay reaches the procedure as a database null. The procedure
                     // alone decides what "current" means for that case.
-                    var results = entities.ReadUserMedsPresent(1, presentDay);
+                    var results = entities.ReadUserMedsPresent(DefaultUser, presentDay);
                     foreach (var item in results)
                     {
                         UserMed med = new UserMed();
@@ -162,7 +162,7 @@ namespace Trakker.Model
                 {
                     // Same mapping as ReadCurrentMeds; only the procedure that selects the rows
                     // differs.
-                    var results = entities.ReadUserMedsPast(1, presentDay);
+                    var results = entities.ReadUserMedsPast(DefaultUser, presentDay);
                     foreach (var item in results)
                     {
                         UserMed med = new UserMed();
@@ -192,7 +192,7 @@ namespace Trakker.Model
                 {
                     // Same mapping as ReadCurrentMeds; only the procedure that selects the rows
                     // differs.
-                    var results = entities.ReadUserMedsFuture(1, presentDay);
+                    var results = entities.ReadUserMedsFuture(DefaultUser, presentDay);
                     foreach (var item in results)
                     {
                         UserMed med = new UserMed();
@@ -220,7 +220,7 @@ namespace Trakker.Model
             UserMed med = null;
             using (var entities = new MeditrakEntities())
             {
-                var results = entities.ReadUserMed(1, ParseId(id));
+                var results = entities.ReadUserMed(DefaultUser, ParseId(id));
                 if (results != null)
                 {
                     med = new UserMed();

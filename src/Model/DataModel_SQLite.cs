@@ -243,7 +243,7 @@ namespace Trakker.Model
                     cmd.Parameters.Clear();
                     // Every row is written for user 1, and the filtered queries in this class use
                     // the same fixed Id.
-                    cmd.Parameters.AddWithValue("@userId", 1);
+                    cmd.Parameters.AddWithValue("@userId", DefaultUser);
                     cmd.Parameters.AddWithValue("@name", med.Name);
                     if (med.StartDate.HasValue)
                     {
@@ -293,7 +293,7 @@ namespace Trakker.Model
                 {
                     cmd.CommandText = "DELETE FROM UserMeds WHERE UserId = @userId AND Id = @medId";
                     cmd.Parameters.Clear();
-                    cmd.Parameters.AddWithValue("@userId", 1);
+                    cmd.Parameters.AddWithValue("@userId", DefaultUser);
                     cmd.Parameters.AddWithValue("@medId", token);
                     cmd.Prepare();
                     cmd.ExecuteNonQuery();
@@ -350,7 +350,7 @@ namespace Trakker.Model
 
             string queryText = "SELECT Id, StartDate, EndDate, Name, Notes ";
             // Only integer text from long.ToString is concatenated into this statement.
-            queryText = queryText + "FROM UserMeds WHERE UserId = " + 1.ToString() + " ";
+            queryText = queryText + "FROM UserMeds WHERE UserId = " + DefaultUser.ToString() + " ";
             queryText = queryText + "AND ((StartDate IS NULL) OR (StartDate < " + GetUnixTime(startOfTomorrow).ToString() + ")) ";
             queryText = queryText + "AND ((EndDate IS NULL) OR (EndDate >= " + GetUnixTime(startOfDay).ToString() + ")) ";
             queryText = queryText + "ORDER BY StartDate, EndDate;";
@@ -374,7 +374,7 @@ namespace Trakker.Model
             DateTime startOfNextDay = startOfDay.AddDays(1);
 
             string queryText = "SELECT Id, StartDate, EndDate, Name, Notes ";
-            queryText = queryText + "FROM UserMeds WHERE UserId = " + 1.ToString() + " ";
+            queryText = queryText + "FROM UserMeds WHERE UserId = " + DefaultUser.ToString() + " ";
             queryText = queryText + "AND ((StartDate IS NOT NULL) AND (StartDate >= " + GetUnixTime(startOfNextDay).ToString() + ")) ";
             queryText = queryText + "ORDER BY StartDate, EndDate;";
 
@@ -393,7 +393,7 @@ namespace Trakker.Model
             DateTime startOfDay = presentDay.Value.Date;
 
             string queryText = "SELECT Id, StartDate, EndDate, Name, Notes FROM UserMeds ";
-            queryText = queryText + "WHERE UserId = " + 1.ToString() + " ";
+            queryText = queryText + "WHERE UserId = " + DefaultUser.ToString() + " ";
             // Past means a known end strictly before the start of presentDay. Open-ended meds
             // never appear here.
             queryText = queryText + "AND ((EndDate IS NOT NULL) AND (EndDate < " + GetUnixTime(startOfDay).ToString() + ")) ";
@@ -426,7 +426,7 @@ namespace Trakker.Model
             {
                 cmd.CommandText = "SELECT Id, StartDate, EndDate, Name, Notes FROM UserMeds WHERE UserId = @userId AND Id = @MedId";
                 cmd.Parameters.Clear();
-                cmd.Parameters.AddWithValue("@userId", 1);
+                cmd.Parameters.AddWithValue("@userId", DefaultUser);
                 cmd.Parameters.AddWithValue("@MedId", id);
                 cmd.Prepare();
 
@@ -496,7 +496,7 @@ namespace Trakker.Model
                 {
                     cmd.CommandText = "UPDATE UserMeds SET StartDate = @startDate, EndDate = @endDate, Name = @name, Notes = @notes WHERE UserMeds.UserId = @userId AND UserMeds.Id = @medId";
                     cmd.Parameters.Clear();
-                    cmd.Parameters.AddWithValue("@userId", 1);
+                    cmd.Parameters.AddWithValue("@userId", DefaultUser);
                     cmd.Parameters.AddWithValue("@medId", token);
                     cmd.Parameters.AddWithValue("@name", med.Name);
                     if (med.StartDate.HasValue)
@@ -542,7 +542,7 @@ namespace Trakker.Model
                 {
                     cmd.CommandText = "UPDATE UserMeds SET EndDate = @endDate WHERE UserId = @userId AND Id = @medId";
                     cmd.Parameters.Clear();
-                    cmd.Parameters.AddWithValue("@userId", 1);
+                    cmd.Parameters.AddWithValue("@userId", DefaultUser);
                     cmd.Parameters.AddWithValue("@medId", token);
                     if (endDate.HasValue)
                     {
@@ -864,7 +864,7 @@ namespace Trakker.Model
                 // null when there is no user 1.
                 cmd.CommandText = "SELECT Users.Name, date(DateOfBirth), NINumber, NHSNumber, Authorities.Id, Authorities.Name, DefaultExportFolder, DefaultDownloadFolder FROM Users LEFT OUTER JOIN Authorities ON Authorities.Id = Users.Authority WHERE Users.Id = @userId";
                 cmd.Parameters.Clear();
-                cmd.Parameters.AddWithValue("@userId", 1);
+                cmd.Parameters.AddWithValue("@userId", DefaultUser);
                 cmd.Prepare();
 
                 using (SQLiteDataReader reader = cmd.ExecuteReader())
@@ -968,7 +968,7 @@ namespace Trakker.Model
             {
                 cmd.CommandText = "UPDATE Users SET Name = @name, DateOfBirth = julianday(@dob), NINumber = @nino, NHSNumber = @nhsno, Authority = @auth, DefaultExportFolder = @defexp, DefaultDownloadFolder = @defupg WHERE Users.Id = @userId";
                 cmd.Parameters.Clear();
-                cmd.Parameters.AddWithValue("@userId", 1);
+                cmd.Parameters.AddWithValue("@userId", DefaultUser);
                 cmd.Parameters.AddWithValue("@name", settings.Name);
                 cmd.Parameters.AddWithValue("@nino", settings.NINumber);
                 cmd.Parameters.AddWithValue("@nhsno", settings.NHSNumber);
@@ -1036,7 +1036,7 @@ namespace Trakker.Model
 
             sqlText = "SELECT DefaultDownloadFolder FROM Users WHERE Id = ";
 
-            using (SQLiteCommand command = new SQLiteCommand(sqlText + 1.ToString() + ";", connection))
+            using (SQLiteCommand command = new SQLiteCommand(sqlText + DefaultUser.ToString() + ";", connection))
             {
                 object value = command.ExecuteScalar();
 
@@ -1060,7 +1060,7 @@ namespace Trakker.Model
             {
                 cmd.CommandText = "UPDATE Users SET DefaultDownloadFolder = @folder WHERE Users.Id = @userId";
                 cmd.Parameters.Clear();
-                cmd.Parameters.AddWithValue("@userId", 1);
+                cmd.Parameters.AddWithValue("@userId", DefaultUser);
                 cmd.Parameters.AddWithValue("@folder", s);
                 cmd.Prepare();
                 cmd.ExecuteNonQuery();
@@ -1077,7 +1077,7 @@ namespace Trakker.Model
 
             sqlText = "SELECT DefaultExportFolder FROM Users WHERE Id = ";
 
-            using (SQLiteCommand command = new SQLiteCommand(sqlText + 1.ToString() + ";", connection))
+            using (SQLiteCommand command = new SQLiteCommand(sqlText + DefaultUser.ToString() + ";", connection))
             {
                 object value = command.ExecuteScalar();
 
@@ -1101,7 +1101,7 @@ namespace Trakker.Model
             {
                 cmd.CommandText = "UPDATE Users SET DefaultExportFolder = @folder WHERE Users.Id = @userId";
                 cmd.Parameters.Clear();
-                cmd.Parameters.AddWithValue("@userId", 1);
+                cmd.Parameters.AddWithValue("@userId", DefaultUser);
                 cmd.Parameters.AddWithValue("@folder", s);
                 cmd.Prepare();
                 cmd.ExecuteNonQuery();
