@@ -29,11 +29,10 @@ namespace Trakker.Model
             {
                 using (var entities = new MeditrakEntities())
                 {
-                    var tmp = entities.ReadReferenceMeds(searchTerm);
                     // ToList must run inside the using block. An ObjectResult reads from the open
                     // context and can be enumerated only once, so the rows are copied out before
                     // the context is disposed.
-                    result = tmp.ToList();
+                    result = entities.ReadReferenceMeds(searchTerm).ToList();
                 }
             });
             return result;

@@ -436,7 +436,6 @@ namespace Trakker.Model
                     if (reader.HasRows)
                     {
                         reader.Read();
-                        var col5 = reader.GetValue(0);
 
                         result = new UserMed();
 
@@ -568,18 +567,15 @@ namespace Trakker.Model
         /// </summary>
         public override UpdateDatabaseProperties PrepareNewDB(string orgFileName)
         {
-            string fileName;
             string connectionString;
 
-            fileName = orgFileName;
-
             // make sure the filename exists...
-            if (!System.IO.File.Exists(fileName))
+            if (!System.IO.File.Exists(orgFileName))
             {
                 throw new ArgumentException("The specified database does not exist.");
             }
 
-            connectionString = "URI=file:" + fileName;
+            connectionString = "URI=file:" + orgFileName;
 
 
             UpdateDatabaseProperties result = null;
@@ -733,13 +729,11 @@ namespace Trakker.Model
                 EventLogCode = 108;
                 EventLogMessage = "Copying current data to Staging Database";
 
-                string fileName2;
-                string connectionString2;
+                string connectionString;
 
-                fileName2 = StagingFilePath;
-                connectionString2 = "URI=file:" + fileName2;
+                connectionString = "URI=file:" + StagingFilePath;
 
-                using (SQLiteConnection sqlc = new SQLiteConnection(connectionString2))
+                using (SQLiteConnection sqlc = new SQLiteConnection(connectionString))
                 {
                     sqlc.Open();
                     // Each med gets a fresh Id in the staging database. Settings go in through an
@@ -1131,7 +1125,7 @@ namespace Trakker.Model
                     {
                         TrakkerEvent candidate = new TrakkerEvent();
 
-                        candidate.Name = reader.GetString(0).ToString().Trim();
+                        candidate.Name = reader.GetString(0).Trim();
 
                         long unixTime;
                         unixTime = reader.GetInt64(1);

@@ -103,8 +103,6 @@ namespace Trakker.Model
             tableHeader.Cells[1].AddParagraph("To");
             tableHeader.Cells[2].AddParagraph("Medication");
 
-            int index = 0;
-
             foreach (var item in meds)
             {
                 Row row = table.AddRow();
@@ -136,7 +134,6 @@ namespace Trakker.Model
                 rowMeds.Cells[0].AddParagraph(string.Empty);
                 rowMeds.Cells[1].AddParagraph(string.Empty);
                 rowMeds.Cells[2].AddParagraph().AddFormattedText(item.Notes, TextFormat.Italic);
-                index += 1;
             }
         }
         private static void WriteEmptyMeds(Section s)

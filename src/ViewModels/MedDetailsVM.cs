@@ -172,9 +172,7 @@ namespace Trakker.ViewModels
                 // An empty property name refreshes every binding, so the cleared list shows before
                 // the search starts.
                 OnPropertyChanged(string.Empty);
-                System.Threading.Tasks.Task<System.Collections.Generic.IEnumerable<string>> task = DatabaseManager.DataModel.MedSearch(SelectedApprover, SearchTerm);
-                await task;
-                foreach (string s in task.Result)
+                foreach (string s in await DatabaseManager.DataModel.MedSearch(SelectedApprover, SearchTerm))
                 {
                     // Results are trimmed, so a name adopted through OnMedSelect carries no
                     // surrounding spaces.

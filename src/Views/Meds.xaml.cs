@@ -50,15 +50,13 @@ MedsVM ViewModel = this.DataContext as MedsVM;
                     break;
                 case MessageAction.Medlist_Update:
                     RefMedUpdSel selDlg = new RefMedUpdSel();
-                    string filePath = String.Empty;
                     // The update window opens only after a file was confirmed. On a successful
                     // update it ends the process, so the refresh below runs only when it closes
                     // some other way or the selection is cancelled.
                     if (selDlg.ShowDialog() == true)
                     {
-                        filePath = selDlg.SelectedFile;
                         RefMedUpdCtrlr ctrDlg = new RefMedUpdCtrlr();
-                        ctrDlg.SelectedFile = filePath;
+                        ctrDlg.SelectedFile = selDlg.SelectedFile;
                         ctrDlg.ShowDialog();
                     }
                     selDlg = null;
