@@ -26,7 +26,7 @@ namespace Trakker.Model
 
             WritePatientHeader(section, details);
 
-            WritetMedsTitle(section, "Current Medication");
+            WriteMedsTitle(section, "Current Medication");
 
             if (currentMeds.Count == 0)
             {
@@ -37,7 +37,7 @@ namespace Trakker.Model
                 WriteMeds(section, currentMeds);
             }
 
-            WritetMedsTitle(section, "Past Medication");
+            WriteMedsTitle(section, "Past Medication");
             if (pastMeds.Count == 0)
             {
                 WriteEmptyMeds(section);
@@ -47,7 +47,7 @@ namespace Trakker.Model
                 WriteMeds(section, pastMeds);
             }
 
-            WritetMedsTitle(section, "Future Medication");
+            WriteMedsTitle(section, "Future Medication");
 
             if (futureMeds.Count == 0)
             {
@@ -149,7 +149,7 @@ namespace Trakker.Model
 
         }
 
-        private static void WritetMedsTitle(Section s, string title)
+        private static void WriteMedsTitle(Section s, string title)
         {
             Paragraph p = s.AddParagraph();
             p.Format.SpaceBefore = 10;
